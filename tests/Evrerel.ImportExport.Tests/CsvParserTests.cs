@@ -15,12 +15,6 @@ namespace Evrerel.ImportExport.Tests
 {
     public class CsvParserTests
     {
-        private static readonly List<Item> Items = new List<Item>
-        {
-            new Item { Name = "a, \"b\"", Amount = 2, Price = 1.5m, Active = true },
-            new Item { Name = "c", Amount = 3, Price = 4m, Active = false }
-        };
-
         private static T Resolve<T>(IExportOptionBuilder optionBuilder = null)
         {
             var services = new ServiceCollection();
@@ -51,25 +45,12 @@ namespace Evrerel.ImportExport.Tests
                 new ExportColumn<Item>(x => x.Price, "Price", bodyStyle: new ExportStyle { Format = "0.00" }),
                 new ExportColumn<Item>(x => x.Active, "Active")
             };
-            var import = new List<FieldColumn>
-            {
-                new FieldColumn<Item>(x => x.Name, "Name"),
-                new FieldColumn<Item>(x => x.Amount, "Amount"),
-                new FieldColumn<Item>(x => x.Price, "Price"),
-                new FieldColumn<Item>(x => x.Active, "Active")
-            };
 
-            var bytes = csv.ToFile(Items, export);
-            var read = csv.Parse(new MemoryStream(bytes), columns: import).Select(row =>
-            {
-                var item = new Item();
-                for (int i = 0; i < import.Count; i++)
-                    import[i].SetValue(item, row[i].Value);
-                return item;
-            }).ToList();
+            var bytes = csv.ToFile(Item.Samples, export);
+            var read = Item.Read(csv.Parse(new MemoryStream(bytes), columns: Item.Columns));
 
             Assert.Contains("\"a, \"\"b\"\"\",2,1.50,True\r\n", Text(bytes));
-            Assert.Equal(Items.Select(i => (i.Name, i.Amount, i.Price, i.Active)), read.Select(i => (i.Name, i.Amount, i.Price, i.Active)));
+            Assert.Equal(Item.Values(Item.Samples), Item.Values(read));
         }
 
         [Fact]
@@ -77,14 +58,14 @@ namespace Evrerel.ImportExport.Tests
         {
             var text = Resolve<ITextParser>();
 
-            Assert.Equal("c,3\r\n", Text(text.ToFile(Items.Skip(1), new List<ExportColumn> { new ExportColumn<Item>("Name", "Name"), new ExportColumn<Item>("Amount") })));
+            Assert.Equal("c,3\r\n", Text(text.ToFile(Item.Samples.Skip(1), new List<ExportColumn> { new ExportColumn<Item>("Name", "Name"), new ExportColumn<Item>("Amount") })));
         }
 
         [Fact]
         public void OtherParamsTakeTheirNamesOrTheInterfaceDefaults()
         {
             var columns = new List<ExportColumn> { new ExportColumn<Item>("Name"), new ExportColumn<Item>("Amount", "Count") };
-            var items = Items.Skip(1);
+            var items = Item.Samples.Skip(1);
 
             Assert.Equal("Name;Count\r\nc;3\r\n\r\n", Text(Resolve<ICsvParser>().ToFile(items, columns, new Dictionary<string, object> { ["splitString"] = ";", ["spaceRow"] = 1 })));
             Assert.Equal("c,3\r\n", Text(Resolve<ITextParser>().ToFile(items, columns, (Dictionary<string, object>)null)));
@@ -108,7 +89,7 @@ namespace Evrerel.ImportExport.Tests
                 new ExportColumn<Item>("Price", footers: new[] { new ExportFooter { FunctionType = FunctionType.Avarage, Format = "0.00" }, new ExportFooter() })
             };
 
-            var text = Text(Resolve<ICsvParser>().ToFile(Items.Skip(1).Append(new Item { Amount = 5, Price = 3m }), columns, false, ",", 2));
+            var text = Text(Resolve<ICsvParser>().ToFile(Item.Samples.Skip(1).Append(new Item { Amount = 5, Price = 3m }), columns, false, ",", 2));
 
             Assert.Equal("c,3,4\r\n,5,3\r\n\r\n\r\nTotal,8,3.50\r\n,2,\r\n", text);
         }
@@ -144,7 +125,7 @@ namespace Evrerel.ImportExport.Tests
         {
             var csv = Resolve<ICsvParser>(new ExportOptionBuilder().FormatBoolean(new BooleanFormat("Y", "N")));
 
-            Assert.Equal("Y\r\nN\r\n", Text(csv.ToFile(Items, new List<ExportColumn> { new ExportColumn<Item>("Active") }, false)));
+            Assert.Equal("Y\r\nN\r\n", Text(csv.ToFile(Item.Samples, new List<ExportColumn> { new ExportColumn<Item>("Active") }, false)));
         }
     }
 }

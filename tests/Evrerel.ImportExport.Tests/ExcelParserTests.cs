@@ -14,18 +14,12 @@ namespace Evrerel.ImportExport.Tests
 {
     public class ExcelParserTests
     {
-        private static readonly List<Item> Items = new List<Item>
-        {
-            new Item { Name = "a, \"b\"", Amount = 2, Price = 1.5m, Active = true },
-            new Item { Name = "c", Amount = 3, Price = 4m, Active = false }
-        };
-
         private readonly IExcelParser _excel = new FileConverterBuilder(new ServiceCollection()).AddExcelParser<ExcelParser>()
             .Services.BuildServiceProvider().GetRequiredService<IExcelParser>();
 
         private byte[] Export()
         {
-            return _excel.ToFile(Items, new List<ExportColumn>
+            return _excel.ToFile(Item.Samples, new List<ExportColumn>
             {
                 new ExportColumn<Item>(x => x.Name, "Name", headerStyle: new ExportStyle("#FFFF00", "#FF0000")) { Width = 30 },
                 new ExportColumn<Item>(x => x.Amount, "Amount", footers: new[] { new ExportFooter { FunctionType = FunctionType.Sum, Format = "0.0" } }),
@@ -58,24 +52,9 @@ namespace Evrerel.ImportExport.Tests
         [Fact]
         public void ParseReadsTheExportBack()
         {
-            var columns = new List<FieldColumn>
-            {
-                new FieldColumn<Item>(x => x.Name, "Name"),
-                new FieldColumn<Item>(x => x.Amount, "Amount"),
-                new FieldColumn<Item>(x => x.Price, "Price"),
-                new FieldColumn<Item>(x => x.Active, "Active")
-            };
+            var rows = _excel.Parse(new MemoryStream(Export()), columns: Item.Columns);
 
-            var rows = _excel.Parse(new MemoryStream(Export()), columns: columns);
-            var read = rows.Take(2).Select(row =>
-            {
-                var item = new Item();
-                for (int i = 0; i < columns.Count; i++)
-                    columns[i].SetValue(item, row[i].Value);
-                return item;
-            });
-
-            Assert.Equal(Items.Select(i => (i.Name, i.Amount, i.Price, i.Active)), read.Select(i => (i.Name, i.Amount, i.Price, i.Active)));
+            Assert.Equal(Item.Values(Item.Samples), Item.Values(Item.Read(rows.Take(2))));
             Assert.Equal(new object[] { null, 5, null, null }, rows[2].Select(c => c.Value));
             Assert.Equal(new object[] { "a, \"b\"", 2.0, 1.5, true }, _excel.Parse(new MemoryStream(Export()))[0].Select(c => c.Value));
         }

@@ -3,6 +3,8 @@
  * lookup by name and ExportOptionBuilder.
  */
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Evrerel.ImportExport;
 using Xunit;
@@ -15,6 +17,39 @@ namespace Evrerel.ImportExport.Tests
         public int Amount { get; set; }
         public decimal Price { get; set; }
         public bool Active { get; set; }
+
+        public static readonly List<Item> Samples = new List<Item>
+        {
+            new Item { Name = "a, \"b\"", Amount = 2, Price = 1.5m, Active = true },
+            new Item { Name = "c", Amount = 3, Price = 4m, Active = false }
+        };
+
+        /// <summary>
+        /// Columns that read every member back by its header name
+        /// </summary>
+        public static readonly List<FieldColumn> Columns = new List<FieldColumn>
+        {
+            new FieldColumn<Item>(x => x.Name, "Name"),
+            new FieldColumn<Item>(x => x.Amount, "Amount"),
+            new FieldColumn<Item>(x => x.Price, "Price"),
+            new FieldColumn<Item>(x => x.Active, "Active")
+        };
+
+        public static IEnumerable<(string, int, decimal, bool)> Values(IEnumerable<Item> items)
+        {
+            return items.Select(i => (i.Name, i.Amount, i.Price, i.Active));
+        }
+
+        public static IEnumerable<Item> Read(IEnumerable<Row> rows)
+        {
+            return rows.Select(row =>
+            {
+                var item = new Item();
+                for (int i = 0; i < Columns.Count; i++)
+                    Columns[i].SetValue(item, row[i].Value);
+                return item;
+            });
+        }
     }
 
     public class ModelTests
