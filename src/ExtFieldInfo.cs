@@ -133,8 +133,7 @@ namespace Evrerel.ImportExport
 
             // Only the outermost member's name is kept; see GetExpressionBody for the lambda
             // shapes that are accepted.
-            string filedName = body.Member.Name;
-            SetExtFieldInfo(filedName);
+            SetExtFieldInfo(body.Member.Name);
         }
 
         public ExtFieldInfo(string fieldName)
